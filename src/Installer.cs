@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.GZip;
+using tar_cs;
+using UnityEngine;
+
+public class Installer
+{
+	private Stream inFile;
+
+	private TarReader tarReader;
+
+	public float InstallProgress
+	{
+		get
+		{
+			if (inFile == null)
+			{
+				return 0f;
+			}
+			// Fraction of compressed bytes read, from 0 to 1. Since GZip buffers ahead, it can run
+			// ahead of the files actually written.
+			return (float)inFile.Position / (float)inFile.Length;
+		}
+	}
+
+	private bool isComplete
+	{
+		get
+		{
+			return inFile == null;
+		}
+	}
+
+	public void BeginInstall(string fileName)
+	{
+		// When no single file exists under that name, it is opened as a multi-part stream.
+		if (!File.Exists(fileName))
+		{
+			inFile = new MultiPartFileStream(fileName);
+		}
+		else
+		{
+			inFile = File.OpenRead(fileName);
+		}
+		GZipInputStream stream = new GZipInputStream(inFile);
+		tarReader = new TarReader(stream);
+	}
+
+	public bool InstallNextFile()
+	{
+		if (inFile == null)
+		{
+			return false;
+		}
+		if (tarReader.MoveNext(false))
+		{
+			string text = tarReader.FileInfo.FileName;
+			// A leading "./" is stripped so entries resolve under Content/.
+			if (text.StartsWith("./"))
+			{
+				text = text.Substring(2);
+			}
+			string path = string.Format("{0}/Content/{1}", Application.persistentDataPath, text);
+			// Entries that resolve outside Content/ are skipped. Their data must still be read
+			// past so the tar reader stays aligned on the next header.
+			if (!IsInsideContentFolder(path))
+			{
+				if (tarReader.FileInfo.EntryType != EntryType.Directory)
+				{
+					tarReader.Read(Stream.Null);
+				}
+				return true;
+			}
+			if (tarReader.FileInfo.EntryType == EntryType.Directory)
+			{
+				// An empty name after stripping is the root entry itself, which needs no
+				// directory.
+				if (!Directory.Exists(path) && text != string.Empty)
+				{
+					Directory.CreateDirectory(path);
+				}
+			}
+			else
+			{
+				using (FileStream stream = File.Create(path))
+				{
+					tarReader.Read(stream);
+				}
+			}
+			return true;
+		}
+		closeFile();
+		return false;
+	}
+
+	private static bool IsInsideContentFolder(string path)
+	{
+		string baseDir = Path.GetFullPath(string.Format("{0}/Content", Application.persistentDataPath)).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+		string fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+		// The separator suffix makes a sibling such as "Content2" fail the prefix test.
+		return fullPath == baseDir || fullPath.StartsWith(baseDir + Path.DirectorySeparatorChar, StringComparison.Ordinal);
+	}
+
+	/// <summary>
+	/// Called automatically after the last entry. Afterwards InstallNextFile returns false and the
+	/// progress reads 0.
+	/// </summary>
+	public void closeFile()
+	{
+		if (inFile != null)
+		{
+			inFile.Close();
+			inFile.Dispose();
+			inFile = null;
+		}
+	}
+}
