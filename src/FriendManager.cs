@@ -356,7 +356,7 @@ public class FriendManager
             PopUpManager.Instance.ClosePopup(sender as PopUpGeneric);
             if (!InboxManager.Instance.SendInvite(_allyFound, InviteSentCallback))
             {
-                MessagePopUp messagePopUp = PopUpManager.Instance.ShowMessage("friendpopup_toomanyfriendtoday_title", "friendpopup_toomanyfriendtoday_title", "ok_button", -1.0f, PopUpManager.EPopUpAnimation.ScaleUp);
+                MessagePopUp messagePopUp = PopUpManager.Instance.ShowMessage("friendpopup_toomanyfriendtoday_title", "friendpopup_toomanyfriendtoday_body", "ok_button", -1.0f, PopUpManager.EPopUpAnimation.ScaleUp);
                 messagePopUp.PopUpClosed += new PopUpGeneric.CallbackHandler(HandleAskCodeInviteFriendDeclined);
             }
             else

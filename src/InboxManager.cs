@@ -724,9 +724,8 @@ public class InboxManager : InitialLoadable
 			}
 			for (int j = i + 1; j < msgs.Count; j++)
 			{
-				// The condition tests msgs[i], which always matches at this point, so every later
-				// message from the same sender is removed, whatever its type.
-				if (msgs[j].Sender != null && sender.objectId == msgs[j].Sender.objectId && msgs[i].MsgType == messageType)
+				// Only later messages of the same type from the same sender are removed.
+				if (msgs[j].Sender != null && sender.objectId == msgs[j].Sender.objectId && msgs[j].MsgType == messageType)
 				{
 					msgs.RemoveAt(j--);
 					num++;

@@ -205,6 +205,7 @@ public class OfferCard : OfferDisplay
 
     void HandleButtonClicked()
     {
+        if (!CanPurchase()) { DisplayErrorPopUp(); return; }
         switch (_offer.PriceType)
         {
             case PriceType.Gold:

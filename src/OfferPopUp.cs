@@ -356,7 +356,6 @@ public class OfferPopUp : PopUpGeneric
         switch (result)
         {
             case ShowResult.Finished:
-                ValidatePopUp(null);
                 SoundManager.instance.PlaySound("Sound/SoundFX/sell_item");
 
                 PurchaseConfirmationPopUp popUp = (PurchaseConfirmationPopUp)PopUpManager.Instance.PushPopup("ConfirmationOfPurchase");
@@ -377,6 +376,7 @@ public class OfferPopUp : PopUpGeneric
                     ProgressionManager.Instance.PlayerData.VideoSeen = ProgressionManager.Instance.PlayerData.VideoSeen + 1;
                     ProgressionManager.Instance.SaveProgressionToDisk(false);
                 }
+                ValidatePopUp(null);
 
                 AdjustEvent adjustEvent = new AdjustEvent("ADJUST_EVENT_TOKEN");
                 Adjust.trackEvent(adjustEvent);

@@ -2,6 +2,9 @@
 // Assets/Resources/<path>.prefab, one line an object:
 //     Components, Comma, Separated            (first line: the root; may be empty)
 //     Child/Grandchild: Components            (the others, by path; a leading '!' starts it inactive)
+//     Child: Button | onClick=Type.Method      (a click listener set in the editor: a public
+//                                               parameterless method of a component in the prefab)
+//     Child: Card | _field=Other/Path          (a reference set in the editor; "." is the root)
 // Components are named by type name. Sounds and sprites are art: a blank one stands in.
 using System;
 using System.Collections.Generic;
@@ -37,6 +40,7 @@ namespace UnityEngine
     internal sealed class Prefab
     {
         readonly List<(string path, bool active, string[] types)> _entries = new List<(string, bool, string[])>();
+        readonly List<(string path, string key, string value)> _settings = new List<(string, string, string)>();
         static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
 
         internal static GameObject Parse(string name, IEnumerable<string> lines)
@@ -47,6 +51,9 @@ namespace UnityEngine
             {
                 string line = raw.Trim();
                 if (line.StartsWith("#") || (line.Length == 0 && !root)) continue;
+                int bar = line.IndexOf('|');
+                string listener = bar < 0 ? null : line.Substring(bar + 1).Trim();
+                if (bar >= 0) line = line.Substring(0, bar).Trim();
                 string path = "", types = line;
                 int colon = line.IndexOf(':');
                 if (!root || colon >= 0)
@@ -55,6 +62,9 @@ namespace UnityEngine
                     types = colon < 0 ? "" : line.Substring(colon + 1);
                 }
                 bool active = !path.StartsWith("!");
+                if (listener != null)
+                    foreach (var setting in listener.Split(',').Select(x => x.Split('=')))
+                        prefab._settings.Add((path.TrimStart('!'), setting[0].Trim(), setting[1].Trim()));
                 prefab._entries.Add((path.TrimStart('!'), active, types.Split(',').Select(t => t.Trim()).Where(t => t.Length > 0).ToArray()));
                 root = false;
             }
@@ -96,7 +106,9 @@ namespace UnityEngine
                     if (!active) go.SetActive(false);
                     foreach (var t in types) added.Add(go.AddComponent(FindType(t)));
                 }
+                foreach (var (path, key, value) in _settings.Where(x => x.key != "onClick")) SetReference(root, path, key, value);
                 foreach (var c in added.ToArray()) Wire(c, added, 0);
+                foreach (var (path, key, value) in _settings.Where(x => x.key == "onClick")) AddClickListener(root, path, value);
                 if (parent != null) root.transform.SetParent(parent, false);
                 if (position.HasValue) root.transform.position = position.Value;
                 if (rotation.HasValue) root.transform.rotation = rotation.Value;
@@ -138,6 +150,31 @@ namespace UnityEngine
                     }
                     f.SetValue(c, isObject ? existing.gameObject : (object)existing.gameObject.GetComponent(f.FieldType));
                 }
+        }
+
+        static GameObject At(GameObject root, string path)
+        {
+            return path.Length == 0 || path == "." ? root : root.transform.Find(path).gameObject;
+        }
+
+        static void SetReference(GameObject root, string path, string field, string target)
+        {
+            foreach (var c in At(root, path).components)
+            {
+                var f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f == null) continue;
+                var go = At(root, target);
+                f.SetValue(c, f.FieldType == typeof(GameObject) ? go : (object)go.GetComponent(f.FieldType));
+            }
+        }
+
+        static void AddClickListener(GameObject root, string path, string target)
+        {
+            var button = At(root, path).GetComponent<UI.Button>();
+            int dot = target.LastIndexOf('.');
+            var component = root.GetComponentsInChildren<Component>(true).First(c => c.GetType().Name == target.Substring(0, dot));
+            var method = component.GetType().GetMethod(target.Substring(dot + 1), Type.EmptyTypes);
+            button.onClick.AddListener((Events.UnityAction)Delegate.CreateDelegate(typeof(Events.UnityAction), component, method));
         }
 
         static IEnumerable<Transform> Descendants(Transform t)

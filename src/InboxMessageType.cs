@@ -1,0 +1,10 @@
+/// <summary>
+/// Kind of an inbox message.
+/// </summary>
+public enum InboxMessageType
+{
+	Message,
+	Invite,
+	InviteAccept,
+	InviteDecline
+}

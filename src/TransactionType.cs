@@ -1,0 +1,7 @@
+/// <summary>
+/// Direction of a tracked resource flow.
+/// </summary>
+public enum TransactionType
+{
+    Credit
+}

@@ -1,0 +1,4 @@
+namespace tar_cs
+{
+    public delegate void WriteDataDelegate(IArchiveDataWriter writer);
+}
