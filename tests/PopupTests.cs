@@ -203,22 +203,16 @@ public class PopupTests : GameTest
         Assert.Equal("CampaignMenu(Clone)", MenuManager.Instance.CurrentMenu.name);
     }
 
-    /// <summary>A popup that waits for its content before it is ready.</summary>
-    public class SlowPopUp : PopUpGeneric
-    {
-        void Awake() { _isReady = false; }
-        public void Loaded() { updateReadystate(); updateReadystate(); }
-    }
-
     [Fact]
     public void PopupsOpenWhenReadyAndAfterTheirDelay()
     {
         var opened = 0;
-        var slow = (SlowPopUp)PopUpManager.Instance.PushPopup("TestSlowPopUp");
+        var slow = (PurchaseConfirmationPopUp)PopUpManager.Instance.PushPopup("ConfirmationOfPurchase");
         slow.PopUpOpened += s => opened++;
         Engine.Frames(3);
         Assert.Equal(0, opened);
-        slow.Loaded();
+        slow.Configure(OfferManager.Instance.GetOffers()[0]);
+        Engine.Frames(3);
         Assert.Equal(1, opened);
 
         var message = PopUpManager.Instance.ShowMessage("exitdungeon_title", "Already finished text.", "ok_button", 0.5f);
