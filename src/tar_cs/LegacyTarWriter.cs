@@ -7,7 +7,7 @@ namespace tar_cs
     /// Writes entries (a header, then the data padded to 512 bytes) to a stream. Disposing it ends
     /// the archive with two zero blocks; the stream itself stays open.
     /// </summary>
-    public class LegacyTarWriter : IDisposable
+    public abstract class LegacyTarWriter : IDisposable
     {
         private readonly Stream outStream;
 
@@ -64,21 +64,8 @@ namespace tar_cs
             OutStream.Write(new byte[padding], 0, padding);
         }
 
-        protected virtual void WriteHeader(string name, DateTime lastModificationTime, long count, int userId,
-            int groupId, int mode, EntryType entryType)
-        {
-            var header = new UsTarHeader
-            {
-                FileName = name,
-                LastModification = lastModificationTime,
-                SizeInBytes = count,
-                UserId = userId,
-                GroupId = groupId,
-                Mode = mode,
-                EntryType = entryType
-            };
-            OutStream.Write(header.GetHeaderValue(), 0, header.HeaderSize);
-        }
+        protected abstract void WriteHeader(string name, DateTime lastModificationTime, long count, int userId,
+            int groupId, int mode, EntryType entryType);
 
         public void Dispose()
         {
