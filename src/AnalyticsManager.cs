@@ -13,9 +13,6 @@ public class AnalyticsManager
     }
 
     /// <summary>
-    /// keyValues holds key/value pairs: key1, value1, key2, value2...
-    /// </summary>
-    /// <summary>
     /// A resource flow: an amount of an item credited, for a reason.
     /// </summary>
     public void TrackResource(TransactionType type, string item, long amount, string reason, string itemId)
@@ -23,6 +20,9 @@ public class AnalyticsManager
         Debug.Log("Analytics: " + type + " " + amount + " " + item + " (" + itemId + ") for " + reason);
     }
 
+    /// <summary>
+    /// keyValues holds key/value pairs: key1, value1, key2, value2...
+    /// </summary>
     public void TrackDesign(string eventName, params string[] keyValues)
     {
         Debug.Log("Analytics: " + eventName + " " + string.Join(",", keyValues));

@@ -18,7 +18,7 @@ public class MenuMonsterCardScript : MonoBehaviour
     /// </summary>
     public static MenuMonsterCardScript Instantiate(PlayerMonster monster, bool showName, Transform parent, bool interactable)
     {
-        GameObject card = Object.Instantiate(Resources.Load<GameObject>(PrefabName));
+        GameObject card = Utils.InstantiatePrefab(PrefabName);
         if (parent != null)
         {
             card.transform.SetParent(parent, false);

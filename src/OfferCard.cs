@@ -205,7 +205,11 @@ public class OfferCard : OfferDisplay
 
     void HandleButtonClicked()
     {
-        if (!CanPurchase()) { DisplayErrorPopUp(); return; }
+        if (!CanPurchase())
+        {
+            DisplayErrorPopUp();
+            return;
+        }
         switch (_offer.PriceType)
         {
             case PriceType.Gold:

@@ -47,15 +47,16 @@ public class OfferManager
     }
 
     /// <summary>
-    /// Gives the player every item and the VIP points of the offer (so CurrentVIPLevel is up to date
-    /// on return), then saves the progression.
+    /// Gives the player every item and the VIP points of the offer or gift (so CurrentVIPLevel is up
+    /// to date on return), then saves the progression unless told not to.
     /// </summary>
-    public void CreditOffer(Offer offer)
+    public void CreditOffer(Gift offer, bool save = true)
     {
         foreach (Valuable item in offer.Items)
             CreditValuable(item, false);
         ProgressionManager.Instance.PlayerData.VIPPoints += offer.VIPPoints;
-        ProgressionManager.Instance.SaveProgressionToDisk(false);
+        if (save)
+            ProgressionManager.Instance.SaveProgressionToDisk(false);
     }
 
     /// <summary>

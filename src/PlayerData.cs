@@ -105,10 +105,6 @@ public class PlayerData
     /// </summary>
     public void RedeemPromotionalGift(PromotionalGiftModel model, bool save)
     {
-        foreach (Valuable item in model.gift.Items)
-            OfferManager.Instance.CreditValuable(item, false);
-        VIPPoints += model.gift.VIPPoints;
-        if (save)
-            ProgressionManager.Instance.SaveProgressionToDisk(false);
+        OfferManager.Instance.CreditOffer(model.gift, save);
     }
 }

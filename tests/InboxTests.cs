@@ -17,8 +17,7 @@ public class InboxTests : GameTest
 
     public InboxTests()
     {
-        foreach (Type t in new[] { typeof(ProgressionManager), typeof(PopUpManager), typeof(MenuManager), typeof(InboxManager), typeof(PoolManager) })
-            t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(t, true));
+        Fresh(typeof(ProgressionManager), typeof(PopUpManager), typeof(MenuManager), typeof(InboxManager), typeof(PoolManager));
         _server = new GameServer(UpdateManager.GetLocalRegistry().ServerBootData.config.GameServerUrl);
         _server.Start();
     }
@@ -64,7 +63,6 @@ public class InboxTests : GameTest
         Until(() => done);
     }
 
-    static T Find<T>() where T : Component { return Engine.Objects.Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null); }
 
     static string L(string key) { return LocalizationManager.Instance.Localize(key); }
 

@@ -12,33 +12,9 @@ using Xunit;
 /// </summary>
 public class PopupTests : GameTest
 {
-    readonly StringWriter _log = new StringWriter();
-    readonly TextWriter _console = Console.Out;
-
     public PopupTests()
     {
-        Fresh<UserSettings>();
-        Fresh<ProgressionManager>();
-        Fresh<PopUpManager>();
-        Fresh<MenuManager>();
-        Console.SetOut(_log);
-    }
-
-    public override void Dispose()
-    {
-        Console.SetOut(_console);
-        base.Dispose();
-    }
-
-    /// <summary>Replaces a plain singleton by a new one, as a restarted game has.</summary>
-    static void Fresh<T>()
-    {
-        typeof(T).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(typeof(T), true));
-    }
-
-    static T Find<T>() where T : Component
-    {
-        return Engine.Objects.Select(o => o.GetComponent<T>()).FirstOrDefault(c => c != null);
+        Fresh(typeof(UserSettings), typeof(ProgressionManager), typeof(PopUpManager), typeof(MenuManager));
     }
 
     static bool Shown(ToggleButtonScript toggle)
@@ -69,7 +45,7 @@ public class PopupTests : GameTest
     {
         UserSettings.Instance.CurrentSettings.MusicActive = false;
         UserSettings.Instance.SaveSettings();
-        Fresh<UserSettings>();
+        Fresh(typeof(UserSettings));
 
         var popup = OpenSettings(TutorialStep.TutorialComplete);
 
@@ -81,7 +57,7 @@ public class PopupTests : GameTest
         var sfx = SoundManager.instance.GetComponentsInChildren<AudioSource>().Single(s => !s.loop);
         Assert.True(sfx.isPlaying);
         Assert.Equal("Sound/SoundFX/pop_up_opens", sfx.clip.name);
-        Assert.Contains("OpenOptions Source,Game", _log.ToString());
+        Assert.Contains("OpenOptions Source,Game", Log.ToString());
     }
 
     [Fact]
@@ -98,7 +74,7 @@ public class PopupTests : GameTest
         Assert.False(Shown(popup.MusicToggle));
         Assert.False(Shown(popup.SFXToggle));
         Assert.Equal(0f, SoundManager.instance.GetComponentsInChildren<AudioSource>().Single(s => s.loop).volume);
-        Fresh<UserSettings>();
+        Fresh(typeof(UserSettings));
         var read = UserSettings.Instance.CurrentSettings;
         Assert.True(read.ReverseSwipeY && read.ReverseSwipeX && !read.MusicActive && !read.SfxActive);
 
@@ -135,7 +111,7 @@ public class PopupTests : GameTest
         var popup = OpenSettings(TutorialStep.FusionTutoRail);
         Assert.False(popup.ExitDungeonButton.gameObject.activeSelf);
         Assert.True(popup.DeviceTransfer.gameObject.activeSelf);
-        Assert.Contains("OpenOptions Source,Game", _log.ToString());
+        Assert.Contains("OpenOptions Source,Game", Log.ToString());
 
         popup.DeviceTransfer.onClick.Invoke();
         Assert.True(popup == null);
@@ -195,7 +171,7 @@ public class PopupTests : GameTest
 
         NativeNotificationAgent.RaiseNotificationClicked(new Dictionary<string, string> { { "msg", "hi" } });
         Assert.Null(MenuManager.Instance.CurrentMenu);
-        Assert.Contains("Warning: Received data from local notif and not a DL", _log.ToString());
+        Assert.Contains("Warning: Received data from local notif and not a DL", Log.ToString());
         NativeNotificationAgent.RaiseNotificationClicked(new Dictionary<string, string> { { "dl", "CampaignMenu/Events" } });
         Assert.Equal("CampaignMenu(Clone)", MenuManager.Instance.CurrentMenu.name);
         // An unknown menu changes nothing.
@@ -252,7 +228,7 @@ public class PopupTests : GameTest
 
         ProgressionManager.Instance.PlayerProgression.TutorialState = TutorialStep.FusionTutoRail;
         ProgressionManager.Instance.SaveProgressionToDisk();
-        Fresh<ProgressionManager>();
+        Fresh(typeof(ProgressionManager));
         ProgressionManager.Instance.LoadContent();
         Assert.True(TutorialManager.Instance.StateIs(TutorialStep.FusionTutoRail));
         Assert.True(TutorialManager.Instance.StateIsHigherThan(TutorialStep.InboxMenuRail));

@@ -11,24 +11,13 @@ using Xunit;
 /// </summary>
 public class ShopTests : GameTest
 {
-    readonly StringWriter _log = new StringWriter();
-    readonly TextWriter _console = Console.Out;
-
     public ShopTests()
     {
-        foreach (var t in new[] { typeof(ProgressionManager), typeof(PopUpManager), typeof(MenuManager), typeof(LoadingManager) })
-            t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(t, true));
+        Fresh(typeof(ProgressionManager), typeof(PopUpManager), typeof(MenuManager), typeof(LoadingManager));
         ProgressionManager.Instance.LoadContent();
         AppStore.Reachable = true;
         Directory.CreateDirectory(Path.Combine(DataPath, "Content"));
         File.WriteAllBytes(Path.Combine(DataPath, "Content", "offer.png"), new byte[] { 1, 2, 3 });
-        Console.SetOut(_log);
-    }
-
-    public override void Dispose()
-    {
-        Console.SetOut(_console);
-        base.Dispose();
     }
 
     static PlayerProgression Player { get { return ProgressionManager.Instance.PlayerProgression; } }
@@ -40,11 +29,6 @@ public class ShopTests : GameTest
     static Offer MakeOffer(PriceType type, long price, ValuableType item, long amount, int vip = 0)
     {
         return new Offer { Id = "test_" + type, PriceType = type, Price = price, InAppIdGooglePlay = "test_product", Items = { new Valuable(item, amount) }, VIPPoints = vip, ImagePath = "offer.png" };
-    }
-
-    static T Find<T>() where T : Component
-    {
-        return Engine.Objects.Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
     }
 
     static T Field<T>(object o, string name)
@@ -89,7 +73,7 @@ public class ShopTests : GameTest
 
         Tap(card);
         Assert.Same(offer, Find<OfferPopUp>().Offer);
-        Assert.Contains("ClickOfferCard Offer,test_Diamond,ShopTag,Main", _log.ToString());
+        Assert.Contains("ClickOfferCard Offer,test_Diamond,ShopTag,Main", Log.ToString());
     }
 
     [Fact]
@@ -233,7 +217,7 @@ public class ShopTests : GameTest
         slots.QuitAction();
         Assert.Equal(1, declined);
         Assert.Null(Find<OfferPopUp>());
-        Assert.Equal(5, _log.ToString().Split("ShopOfferCancelled Offer,test_Gold,ShopTag,Main").Length - 1);
+        Assert.Equal(5, Log.ToString().Split("ShopOfferCancelled Offer,test_Gold,ShopTag,Main").Length - 1);
     }
 
     [Fact]
@@ -322,7 +306,7 @@ public class ShopTests : GameTest
 
         Player.TutorialState = TutorialStep.TutorialComplete;
         news.CallToActionButton.onClick.Invoke();
-        Assert.Contains("FollowDailyNews id,n2", _log.ToString());
+        Assert.Contains("FollowDailyNews id,n2", Log.ToString());
         Assert.StartsWith("CampaignMenu", MenuManager.Instance.CurrentMenu.name);
         Assert.Equal(1, clicked);
     }

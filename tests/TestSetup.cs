@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,9 +15,13 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+    /// <summary>What the game logged during the test.</summary>
+    protected readonly StringWriter Log = new StringWriter();
+    readonly TextWriter _console = Console.Out;
 
     protected GameTest()
     {
+        Console.SetOut(Log);
         Engine.Reset();
         Directory.CreateDirectory(DataPath);
         Engine.PersistentDataPath = DataPath;
@@ -24,7 +30,21 @@ public abstract class GameTest : IDisposable
 
     public virtual void Dispose()
     {
+        Console.SetOut(_console);
         Engine.Reset();
         try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>Replaces plain singletons by new ones, as a restarted game has.</summary>
+    protected static void Fresh(params Type[] singletons)
+    {
+        foreach (var t in singletons)
+            t.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Activator.CreateInstance(t, true));
+    }
+
+    /// <summary>The newest live component of that type in the scene.</summary>
+    protected static T Find<T>() where T : Component
+    {
+        return Engine.Objects.Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
     }
 }

@@ -114,7 +114,6 @@ namespace UnityEngine
 
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1) { }
     }
 
     public class Texture2D : Object

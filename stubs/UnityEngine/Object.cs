@@ -114,11 +114,6 @@ namespace UnityEngine
             return components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var found = new List<T>();
@@ -171,7 +166,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
     }
 

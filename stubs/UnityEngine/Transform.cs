@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return _parent; } set { SetParent(value); } }
-        public int childCount { get { return _children.Count; } }
-        public Transform GetChild(int index) { return _children[index]; }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
