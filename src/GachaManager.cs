@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// The gacha's promotions (content data: GachaPromotions.json).
 /// </summary>
@@ -19,7 +17,6 @@ public class GachaManager
     /// </summary>
     public PromotionDefinition GetPromotion(string promoId)
     {
-        List<PromotionDefinition> definitions = FileManager.Instance.GetJSONObject<List<PromotionDefinition>>(PromotionsFileName, mayBeMissing: true);
-        return definitions == null ? null : definitions.Find(d => d.Periods.ContainsKey(promoId));
+        return PromotionDefinition.Find(PromotionsFileName, promoId);
     }
 }

@@ -26,8 +26,7 @@ public class OfferManager
     /// </summary>
     public PromotionDefinition GetPromotion(string promoId)
     {
-        List<PromotionDefinition> definitions = FileManager.Instance.GetJSONObject<List<PromotionDefinition>>(PromotionsFileName, mayBeMissing: true);
-        return definitions == null ? null : definitions.Find(d => d.Periods.ContainsKey(promoId));
+        return PromotionDefinition.Find(PromotionsFileName, promoId);
     }
 
     /// <summary>

@@ -9,6 +9,15 @@ public class PromotionDefinition
     public Dictionary<string, List<PromotionPeriod>> Periods = new Dictionary<string, List<PromotionPeriod>>();
 
     /// <summary>
+    /// The definition holding the promotion in the content file of definitions, or null.
+    /// </summary>
+    public static PromotionDefinition Find(string fileName, string promoId)
+    {
+        List<PromotionDefinition> definitions = FileManager.Instance.GetJSONObject<List<PromotionDefinition>>(fileName, mayBeMissing: true);
+        return definitions == null ? null : definitions.Find(d => d.Periods.ContainsKey(promoId));
+    }
+
+    /// <summary>
     /// True while a period of the promotion runs.
     /// </summary>
     public bool IsActive(string promoId)
