@@ -72,9 +72,10 @@ public static class Program
             }
             Console.WriteLine("Inbox synced: " + InboxManager.Instance.GetMessagesNumber() + " message(s)");
 
-            var card = OfferCard.Instantiate(OfferManager.Instance.GetOffers().First(), "Main");
+            DeepLinkManager.Instance.TravelTo("ShopMenu", MenuManager.EMenuAnimation.OLDLEFTNEWUP);
             Engine.Frame(0.02f);
-            card.GetComponent<Button>().onClick.Invoke();
+            Console.WriteLine("Menu shown: " + MenuManager.Instance.CurrentMenu.name);
+            MenuManager.Instance.CurrentMenu.GetComponentsInChildren<OfferCard>().First().GetComponent<Button>().onClick.Invoke();
             Engine.Frame(0.02f);
             Print(Top<OfferPopUp>());
         }

@@ -29,14 +29,18 @@ public class InAppManager
     }
 
     /// <summary>
-    /// Buys the offer's product; when paid the offer is credited, then the callback hears the answer.
+    /// Buys the offer's product; when paid the offer is credited and the purchase confirmation shown,
+    /// then the callback hears the answer.
     /// </summary>
     public void PurchaseInApp(Offer offer, string shopTag, Action<bool> callback)
     {
         AppStore.Purchase(offer.InAppIdGooglePlay, paid =>
         {
             if (paid)
+            {
                 OfferManager.Instance.CreditOffer(offer);
+                ((PurchaseConfirmationPopUp)PopUpManager.Instance.PushPopup("ConfirmationOfPurchase")).Configure(offer);
+            }
             callback(paid);
         });
     }

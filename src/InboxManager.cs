@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class InboxManager : InitialLoadable
@@ -503,8 +504,14 @@ public class InboxManager : InitialLoadable
 		{
 			// Friend-state reconciliation has to finish before the messages are merged into the
 			// inbox, since it removes and rewrites entries.
+			DateTime newest = result.personalMsgs.Messages.Max(message => message.sentDate);
 			ManageIncomingMessage(result.personalMsgs, PlayerInbox.LastReceived);
 			PlayerInbox.UpdateMessages(result.personalMsgs);
+			// The messages the reconciliation dropped were received too: they are not fetched again.
+			if (newest > PlayerInbox.LastReceived)
+			{
+				PlayerInbox.LastReceived = newest;
+			}
 		}
 		SaveMailBoxes();
 		if (this.OnInboxUpdated != null)

@@ -74,8 +74,8 @@ public class Installer
 			}
 			if (tarReader.FileInfo.EntryType == EntryType.Directory)
 			{
-				// An empty name after stripping is the root entry itself, which needs no
-				// directory.
+				// An empty name after stripping is the root entry itself: it makes no directory,
+				// Content/ is made with the first entry under it.
 				if (!Directory.Exists(path) && text != string.Empty)
 				{
 					Directory.CreateDirectory(path);
@@ -83,6 +83,8 @@ public class Installer
 			}
 			else
 			{
+				// The file's folder may have no entry of its own, or not yet.
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
 				using (FileStream stream = File.Create(path))
 				{
 					tarReader.Read(stream);

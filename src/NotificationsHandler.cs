@@ -48,7 +48,10 @@ public class NotificationsHandler : MonoBehaviour
 
     void OnNotificationClicked(string arg1, Dictionary<string, object> arg2)
     {
-
+        if (arg2.ContainsKey("dl"))
+            DeepLinkManager.Instance.TravelTo((string)arg2["dl"], MenuManager.EMenuAnimation.OLDLEFTNEWUP);
+        else
+            Debug.LogWarning("Received data from local notif and not a DL");
     }
 
     public static NotificationsHandler Instance

@@ -210,6 +210,11 @@ public class InboxTests : GameTest
         Sync();
         Assert.False(Friends.IsFriend("B"));
         Assert.Single(Inbox.GetInbox());
+        // The decline was received: a new invite is not undone by it on later syncs.
+        Inbox.SendInvite(AllyOf("B"));
+        Sync();
+        Sync();
+        Assert.True(Friends.IsFriend("B"));
     }
 
     [Fact]

@@ -44,6 +44,7 @@ public class InstallerTests : GameTest
         byte[] pack = Pack(tar =>
         {
             tar.WriteDirectoryEntry("./", 0, 0, 493);
+            Add(tar, "./top.txt", Encoding.UTF8.GetBytes("top"));
             tar.WriteDirectoryEntry("./dir", 0, 0, 493);
             Add(tar, "./dir/a.txt", Encoding.UTF8.GetBytes("alpha"));
             Add(tar, "../escape.txt", other);
@@ -57,10 +58,11 @@ public class InstallerTests : GameTest
             if (Directory.Exists(Data("Content")))
                 Directory.Delete(Data("Content"), true);
             List<float> progress = Install(path);
-            Assert.Equal(5, progress.Count);
+            Assert.Equal(6, progress.Count);
             Assert.True(progress[0] < 0.5f);
             Assert.Equal(progress.OrderBy(p => p), progress);
             Assert.Equal(1f, progress[^1]);
+            Assert.Equal("top", File.ReadAllText(Data("Content/top.txt")));
             Assert.Equal("alpha", File.ReadAllText(Data("Content/dir/a.txt")));
             Assert.Equal(big, File.ReadAllBytes(Data("Content/dir/big.bin")));
             Assert.False(File.Exists(Data("escape.txt")));

@@ -177,6 +177,8 @@ public class PopupTests : GameTest
         // An unknown menu changes nothing.
         NativeNotificationAgent.RaiseNotificationClicked(new Dictionary<string, string> { { "dl", "NoSuchMenu" } });
         Assert.Equal("CampaignMenu(Clone)", MenuManager.Instance.CurrentMenu.name);
+        GoogleCloudMessageService.RaisePushLaunched("push", new Dictionary<string, object> { { "dl", "FriendMenu" } });
+        Assert.Equal("FriendMenu(Clone)", MenuManager.Instance.CurrentMenu.name);
     }
 
     [Fact]

@@ -97,6 +97,7 @@ public class ShopTests : GameTest
         Tap(card);
         Assert.Equal(0, proceeded);
         Assert.Equal(0L, (long)Player.Gems);
+        Assert.Null(Find<PurchaseConfirmationPopUp>());
         AppStore.PayNextPurchase();
         Tap(card);
         Assert.Equal(1, proceeded);
@@ -268,8 +269,11 @@ public class ShopTests : GameTest
         popup.ValidateAction();
         Assert.Null(Find<PurchaseConfirmationPopUp>());
 
-        popup = (PurchaseConfirmationPopUp)PopUpManager.Instance.PushPopup("ConfirmationOfPurchase");
-        popup.Configure(MakeOffer(PriceType.InAppPurchase, 0, ValuableType.Diamond, 100));
+        // A paid store purchase shows its confirmation.
+        AppStore.PayNextPurchase();
+        Tap(Card(MakeOffer(PriceType.InAppPurchase, 0, ValuableType.Diamond, 100)));
+        popup = Find<PurchaseConfirmationPopUp>();
+        Assert.Equal("100 diamonds", Field<OfferDisplay>(popup, "_display").Label.text);
         popup.ValidateAction();
         Assert.Null(Find<PurchaseConfirmationPopUp>());
         Assert.Equal("Sound/SoundFX/sell_item", LastSound);
@@ -309,6 +313,13 @@ public class ShopTests : GameTest
         Assert.Contains("FollowDailyNews id,n2", Log.ToString());
         Assert.StartsWith("CampaignMenu", MenuManager.Instance.CurrentMenu.name);
         Assert.Equal(1, clicked);
+
+        // An offer link lands in the shop menu, with a card for each offer.
+        news = News(new NewsModel { Caption = "news_gotoshop", link = "ShopMenu/diamonds_big", callToAction = "news_gotoshop", CoverTexturePath = "offer.png", captionStrokeColor = "#000000" });
+        Engine.Frame(0.02f);
+        news.CallToActionButton.onClick.Invoke();
+        Assert.Equal("ShopMenu(Clone)", MenuManager.Instance.CurrentMenu.name);
+        Assert.Equal(OfferManager.Instance.GetOffers().Select(o => (string)o.Id), MenuManager.Instance.CurrentMenu.GetComponentsInChildren<OfferCard>().Select(c => (string)c.Offer.Id));
     }
 
     [Fact]
