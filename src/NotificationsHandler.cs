@@ -48,10 +48,7 @@ public class NotificationsHandler : MonoBehaviour
 
     void OnNotificationClicked(string arg1, Dictionary<string, object> arg2)
     {
-        if (arg2.ContainsKey("dl"))
-            DeepLinkManager.Instance.TravelTo((string)arg2["dl"], MenuManager.EMenuAnimation.OLDLEFTNEWUP);
-        else
-            Debug.LogWarning("Received data from local notif and not a DL");
+        OnNotificationReceived(arg2.ToDictionary(entry => entry.Key, entry => entry.Value as string));
     }
 
     public static NotificationsHandler Instance
