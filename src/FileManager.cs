@@ -444,6 +444,12 @@ public class FileManager : MonoBehaviour
         }
         WWW www = new WWW(fileUrl);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            if (func != null)
+                func(fileName, default(T));
+            yield break;
+        }
         RijndaelManaged rij = GetDecryptor(_secretKey);
         var decryptor = rij.CreateDecryptor();
 

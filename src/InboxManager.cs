@@ -266,7 +266,6 @@ public class InboxManager : InitialLoadable
 			else
 			{
 				ProgressionManager.Instance.SaveProgressionToDisk();
-				return false;
 			}
 			return true;
 		}

@@ -86,6 +86,11 @@ public class InboxMessageItem : PoolableMonoBehaviour
 				_offerImage.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
 				_offerImage.transform.localPosition = new Vector3(-7f, 1f, 0f);
 			}
+			else
+			{
+				_offerImage.transform.localScale = Vector3.one;
+				_offerImage.transform.localPosition = Vector3.zero;
+			}
 		}
 		else if (!string.IsNullOrEmpty(message.Image))
 		{

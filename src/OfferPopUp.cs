@@ -90,12 +90,11 @@ public class OfferPopUp : PopUpGeneric
         _shop = shop;
         _offer = offer;
 
-        // Registered as loading here and reported loaded in onImageLoaded, once the offer image
-        // arrives.
-        LoadingManager.Instance.RegisterObjectToLoad(this);
-
         if (_display != null)
         {
+            // Registered as loading here and reported loaded in onImageLoaded, once the offer
+            // image arrives.
+            LoadingManager.Instance.RegisterObjectToLoad(this);
             _display.InitWithOffer(offer, onImageLoaded);   
         }
 

@@ -63,8 +63,6 @@ public class PromotionalGiftPopUp : PopUpGeneric
         // claim twice.
         _claimButton.onClick.AddListener(ValidateAction);
 
-        LoadingManager.Instance.RegisterObjectToLoad(this);
-
         _preclaimed = preClaim;
         // A pre-claimed gift is redeemed here, and ValidateAction skips redeeming it again.
         if (_preclaimed)
@@ -74,6 +72,7 @@ public class PromotionalGiftPopUp : PopUpGeneric
 
         if (_display != null)
         {
+            LoadingManager.Instance.RegisterObjectToLoad(this);
             _display.InitWithGift(_model.gift, onImageLoaded);
         }
 

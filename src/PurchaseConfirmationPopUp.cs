@@ -69,10 +69,9 @@ public class PurchaseConfirmationPopUp : PopUpGeneric
     {
         _offer = offer;
 
-        LoadingManager.Instance.RegisterObjectToLoad(this);
-
         if (_display != null)
         {
+            LoadingManager.Instance.RegisterObjectToLoad(this);
             _display.InitWithOffer(_offer, onImageLoaded);
         }
         

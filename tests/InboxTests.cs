@@ -375,6 +375,13 @@ public class InboxTests : GameTest
         Assert.Equal(100, (long)ProgressionManager.Instance.PlayerProgression.Coins);
         Assert.Null(Find<PromotionalGiftPopUp>());
         Assert.NotNull(Find<VIPLevelUpPopup>());
+
+        // With no offer display assigned there is no image to wait for.
+        Fresh(typeof(LoadingManager));
+        popup = (PromotionalGiftPopUp)PopUpManager.Instance.PushPopup("PromotionalGiftPopUp");
+        typeof(PromotionalGiftPopUp).GetField("_display", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(popup, null);
+        popup.Configure(new PromotionalGiftModel { gift = new Gift { Items = { new Valuable(ValuableType.Gold, 1) } } });
+        Assert.False(LoadingManager.Instance.IsLoading);
     }
 
     [Fact]

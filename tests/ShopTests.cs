@@ -219,6 +219,13 @@ public class ShopTests : GameTest
         Assert.Equal(1, declined);
         Assert.Null(Find<OfferPopUp>());
         Assert.Equal(5, Log.ToString().Split("ShopOfferCancelled Offer,test_Gold,ShopTag,Main").Length - 1);
+
+        // With no offer display assigned there is no image to wait for.
+        Fresh(typeof(LoadingManager));
+        var bare = (OfferPopUp)PopUpManager.Instance.PushPopup("OfferPopUp");
+        typeof(OfferPopUp).GetField("_display", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bare, null);
+        bare.Configure(MakeOffer(PriceType.Gold, 1, ValuableType.Gold, 1), "Main");
+        Assert.False(LoadingManager.Instance.IsLoading);
     }
 
     [Fact]
