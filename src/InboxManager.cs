@@ -471,10 +471,10 @@ public class InboxManager : InitialLoadable
 		// during the tutorial.
 		if (TutorialManager.Instance.StateIs(TutorialStep.TutorialComplete) && result.globalMsgs != null && result.globalMsgs.Messages != null)
 		{
-			List<int> list = new List<int>();
+			List<int> sentGIDs = new List<int>();
 			for (int i = 0; i < result.globalMsgs.Messages.Count; i++)
 			{
-				list.Add(result.globalMsgs.Messages[i].GID);
+				sentGIDs.Add(result.globalMsgs.Messages[i].GID);
 				// Each global GID is shown once: a GID already redeemed is dropped from the batch,
 				// and a new one is recorded as redeemed.
 				if (ProgressionManager.Instance.PlayerData.RedeemedGlobalMsgs.Contains(result.globalMsgs.Messages[i].GID))
@@ -489,14 +489,14 @@ public class InboxManager : InitialLoadable
 			_globalInbox.UpdateMessages(result.globalMsgs);
 			// Prunes redeemed GIDs the server no longer sends, so the redeemed set does not grow
 			// without bound.
-			List<int> list2 = new List<int>(ProgressionManager.Instance.PlayerData.RedeemedGlobalMsgs);
-			foreach (int item in list)
+			List<int> staleGIDs = new List<int>(ProgressionManager.Instance.PlayerData.RedeemedGlobalMsgs);
+			foreach (int gid in sentGIDs)
 			{
-				list2.Remove(item);
+				staleGIDs.Remove(gid);
 			}
-			foreach (int item2 in list2)
+			foreach (int gid in staleGIDs)
 			{
-				ProgressionManager.Instance.PlayerData.RedeemedGlobalMsgs.Remove(item2);
+				ProgressionManager.Instance.PlayerData.RedeemedGlobalMsgs.Remove(gid);
 			}
 		}
 		if (result.personalMsgs != null && result.personalMsgs.Messages.Count > 0)
@@ -544,8 +544,8 @@ public class InboxManager : InitialLoadable
 			case InboxMessageType.InviteAccept:
 				if (friend == null && inviter == null)
 				{
-					bool isAlreadyFriend2 = false;
-					ReplyToInvite(sender, false, out isAlreadyFriend2);
+					bool isAlreadyFriend = false;
+					ReplyToInvite(sender, false, out isAlreadyFriend);
 					inbox.Messages.RemoveAt(i--);
 				}
 				if (friend != null && inviter == null)
@@ -563,13 +563,10 @@ public class InboxManager : InitialLoadable
 				}
 				break;
 			case InboxMessageType.InviteDecline:
-			{
-				bool flag = false;
-				flag |= FriendManager.Instance.RemoveFriend(sender.objectId, true);
-				flag |= FriendManager.Instance.RemoveFriend(sender.objectId, false);
+				FriendManager.Instance.RemoveFriend(sender.objectId, true);
+				FriendManager.Instance.RemoveFriend(sender.objectId, false);
 				inbox.Messages.RemoveAt(i--);
 				break;
-			}
 			case InboxMessageType.Invite:
 				// The sender is already known from the historic, so the invite comes without its
 				// gift.
@@ -670,7 +667,6 @@ public class InboxManager : InitialLoadable
 	/// </summary>
 	private void TransformMultipleGift(List<MessageModel> msgs)
 	{
-		int num = 0;
 		for (int i = 0; i < msgs.Count; i++)
 		{
 			Ally sender = msgs[i].Sender;
@@ -687,7 +683,6 @@ public class InboxManager : InitialLoadable
 					msgs[j].Body = "afriendusedyou_nocoin_body";
 					msgs[j].Summary = "afriendusedyou_nocoin_summary";
 					msgs[j].Image = "Messages/NoCoin.png";
-					num++;
 				}
 			}
 		}
@@ -695,7 +690,6 @@ public class InboxManager : InitialLoadable
 
 	private void DeleteMessagesWithSameGID(List<MessageModel> msgs)
 	{
-		int num = 0;
 		for (int i = 0; i < msgs.Count; i++)
 		{
 			Ally sender = msgs[i].Sender;
@@ -708,7 +702,6 @@ public class InboxManager : InitialLoadable
 				if (msgs[j].Sender != null && sender.objectId == msgs[j].Sender.objectId && msgs[i].GID == msgs[j].GID)
 				{
 					msgs.RemoveAt(j--);
-					num++;
 				}
 			}
 		}
@@ -716,7 +709,6 @@ public class InboxManager : InitialLoadable
 
 	private void DeleteMultipleMessages(List<MessageModel> msgs, InboxMessageType messageType)
 	{
-		int num = 0;
 		for (int i = 0; i < msgs.Count; i++)
 		{
 			if (msgs[i].MsgType != messageType)
@@ -734,7 +726,6 @@ public class InboxManager : InitialLoadable
 				if (msgs[j].Sender != null && sender.objectId == msgs[j].Sender.objectId && msgs[j].MsgType == messageType)
 				{
 					msgs.RemoveAt(j--);
-					num++;
 				}
 			}
 		}
@@ -744,17 +735,17 @@ public class InboxManager : InitialLoadable
 	{
 		// Personal messages are searched first, then global ones. Returns false if the message is
 		// in neither.
-		int num = PlayerInbox.Messages.IndexOf(msg);
-		if (num != -1)
+		int index = PlayerInbox.Messages.IndexOf(msg);
+		if (index != -1)
 		{
-			PlayerInbox.Messages.RemoveAt(num);
+			PlayerInbox.Messages.RemoveAt(index);
 		}
 		else
 		{
-			num = _globalInbox.Messages.IndexOf(msg);
-			if (num != -1)
+			index = _globalInbox.Messages.IndexOf(msg);
+			if (index != -1)
 			{
-				_globalInbox.Messages.RemoveAt(num);
+				_globalInbox.Messages.RemoveAt(index);
 			}
 			else
 			{
