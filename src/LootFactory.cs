@@ -51,10 +51,10 @@ public class LootFactory
         Vector3 pos = transform.position + new Vector3( 0f, offsetY, 0f );
 
         GameObject mysteryBox = PoolManager.Instance.Instantiate( boxPrefabName, pos, Random.rotation );
-        Transform tmp2 = mysteryBox.transform.FindChild("Cube");
+        Transform cube = mysteryBox.transform.FindChild("Cube");
         // The inner cube is shrunk to a third on every spawn, including boxes reused from the
         // pool.
-        tmp2.localScale = new Vector3( 0.33f, 0.33f, 0.33f );
+        cube.localScale = new Vector3( 0.33f, 0.33f, 0.33f );
         // This overwrites the random direction drawn above, so every box is launched straight up
         // at 20 before any camera push; the random vector only survives as unused work.
         vect.x = 0;
@@ -131,17 +131,14 @@ public class LootFactory
         // Piece count is numGolds/20 held to 5..15: 40 gold gives 5 coins, 200 gives 10, 1000
         // gives 15. The full amount is credited once, so coin count is only visual.
         int num = System.Math.Min( System.Math.Max( 5, numGolds / 20 ), 15 );
-        // Copies captured by the delayed lambdas so the HUD credit and the label use the amount
-        // passed in at call time.
-        int numGolds_tmp = numGolds;
         // The HUD is credited one second later, roughly when the coins have flown; the "+N" label
         // appears at 0.1s, before the credit.
-        DOVirtual.DelayedCall( 1f, () => { AddGoldWithDelay( numGolds_tmp );} );
+        DOVirtual.DelayedCall( 1f, () => { AddGoldWithDelay( numGolds );} );
 
         // The position is copied now because the transform may be moved or pooled before the 0.1s
         // callback runs.
         Vector3 pos_tmp = transform.position;
-        DOVirtual.DelayedCall( 0.1f, () => { DisplayGoldWithDelay( numGolds_tmp, pos_tmp ); } );
+        DOVirtual.DelayedCall( 0.1f, () => { DisplayGoldWithDelay( numGolds, pos_tmp ); } );
         for ( int i = 0; i < num; ++i )
         {
             Vector3 vect = Random.insideUnitSphere;
@@ -184,9 +181,8 @@ public class LootFactory
         FrameRateController.Instance.DeclareActivity();
         fireWorks.layer = LayerMask.NameToLayer( "UI_FX" );
         Utils.KeepSizeButChangeParent( fireWorks.transform, GameObject.Find( "UIFXCamera" ).transform, pos );
-        GameObject fireWorks_tmp = fireWorks;
         // Fireworks go back to the pool after 4 seconds.
-        DOVirtual.DelayedCall( 4f, () => { DestroyLoot( fireWorks_tmp ); });
+        DOVirtual.DelayedCall( 4f, () => { DestroyLoot( fireWorks ); });
     }
 
     public void DoFireWorks( bool sound = true )
@@ -211,7 +207,7 @@ public class LootFactory
 
     public void LevelUpPopup()
     {
-        int level = (int)ProgressionManager.Instance.PlayerProgression.XpLevel.Value;
+        int level = ProgressionManager.Instance.PlayerProgression.XpLevel.Value;
         var popup = PopUpManager.Instance.PushPopup( "LevelUpPopUp", 0, PopUpManager.EPopUpAnimation.ElasticFromBottom ) as LevelUpPopup;
         popup.InitializeText();
         DoFireWorks( false );
@@ -331,7 +327,7 @@ public class LootFactory
             rb.velocity = vect;
 
             GameObject hpVisual = hpLoot.transform.Find( "HPLootVisual" ).gameObject;
-            Animator animator = hpVisual.GetComponent<Animator>() as Animator;
+            Animator animator = hpVisual.GetComponent<Animator>();
             animator.speed = ( 1f + Random.value * 0.5f );
         }
     }
@@ -375,8 +371,8 @@ public class LootFactory
             Rigidbody rb = torchLoot.GetComponent<Rigidbody>();
             rb.velocity = vect;
 
-            GameObject xpVisual = torchLoot.transform.Find( "SpinningFlameVisual" ).gameObject;
-            Animator animator = xpVisual.GetComponent<Animator>();
+            GameObject torchVisual = torchLoot.transform.Find( "SpinningFlameVisual" ).gameObject;
+            Animator animator = torchVisual.GetComponent<Animator>();
             animator.speed = ( 0.8f + Random.value * 0.5f );
         }
     }
@@ -463,8 +459,6 @@ public class LootFactory
 
         gameObj.transform.localScale = Vector3.one * 0.1f;
 
-        GameObject popText_tmp = gameObj;
-
         RectTransform rt = gameObj.transform as RectTransform;
 
         rt.anchoredPosition = posOnScreen;
@@ -473,7 +467,7 @@ public class LootFactory
         mySequence.Insert( 0.1f, rt.DOAnchorPos( new Vector2( 0, 130 * modScale ), 0.2f ).SetRelative().SetEase( Ease.OutQuad ) );
         // The last short move at `duration` ends the sequence and returns the label to the pool; a
         // duration under 0.3 overlaps the rise.
-        mySequence.Insert( duration, rt.DOAnchorPos( new Vector2( 0, 43.3f * modScale ), 0.05f ).SetRelative().SetEase( Ease.InQuad ).OnComplete( () => { DestroyLoot( popText_tmp ); } ) );
+        mySequence.Insert( duration, rt.DOAnchorPos( new Vector2( 0, 43.3f * modScale ), 0.05f ).SetRelative().SetEase( Ease.InQuad ).OnComplete( () => { DestroyLoot( gameObj ); } ) );
         mySequence.Play();
 
         return mySequence;
