@@ -102,9 +102,7 @@ public class FileManager : MonoBehaviour
 
     public static string GetStreamedFileURL(string fileName)
     {
-        string fullFilePath = string.Empty;
-        fullFilePath = "jar:file://" + Application.dataPath + "!/assets/" + fileName.Substring(1);
-        return fullFilePath;
+        return "jar:file://" + Application.dataPath + "!/assets/" + fileName.Substring(1);
     }
 
     /// <summary>
@@ -148,8 +146,8 @@ public class FileManager : MonoBehaviour
         Rfc2898DeriveBytes key = new Rfc2898DeriveBytes(_secretKey, saltBytes);
         RijndaelManaged decryptor = new RijndaelManaged();
         // KeySize and BlockSize are in bits; dividing by 8 gives the byte counts GetBytes expects.
-        decryptor.Key = key.GetBytes((int)decryptor.KeySize / 8);
-        decryptor.IV = key.GetBytes((int)decryptor.BlockSize / 8);
+        decryptor.Key = key.GetBytes(decryptor.KeySize / 8);
+        decryptor.IV = key.GetBytes(decryptor.BlockSize / 8);
         decryptor.Padding = PaddingMode.PKCS7;
         return decryptor;
     }
