@@ -67,7 +67,7 @@ public class InboxMessageItem : PoolableMonoBehaviour
 		{
 			_notifImage.gameObject.SetActive(false);
 			// Only the first gift item is displayed; multi-item gifts hide the amount.
-			base.gameObject.GetComponent<OfferDisplay>().InitWithValuable(message.Gift.Items[0], null, true);
+			gameObject.GetComponent<OfferDisplay>().InitWithValuable(message.Gift.Items[0], null, true);
 			if (message.Gift.Items.Count > 1 || message.Gift.Items[0].Amount.Value == 1)
 			{
 				_amount.gameObject.SetActive(false);
@@ -77,8 +77,8 @@ public class InboxMessageItem : PoolableMonoBehaviour
 				_amount.gameObject.SetActive(true);
 				// At 10000 and above, the amount is shown in thousands, e.g. 12500 becomes "12.5K"
 				// and 10000 becomes "10K".
-				float num = (long)message.Gift.Items[0].Amount;
-				_amount.text = ((!(num >= 10000f)) ? message.Gift.Items[0].Amount.ToString() : ((num / 1000f).ToString("#.#") + "K"));
+				float amount = (long)message.Gift.Items[0].Amount;
+				_amount.text = amount < 10000f ? message.Gift.Items[0].Amount.ToString() : (amount / 1000f).ToString("#.#") + "K";
 			}
 			if (message.Gift.Items[0].MonsterValuable == null)
 			{
@@ -95,7 +95,7 @@ public class InboxMessageItem : PoolableMonoBehaviour
 		else if (!string.IsNullOrEmpty(message.Image))
 		{
 			_notifImage.gameObject.SetActive(false);
-			base.gameObject.GetComponent<OfferDisplay>().Init(string.Empty, message.Image, true);
+			gameObject.GetComponent<OfferDisplay>().Init(string.Empty, message.Image, true);
 			_offerImage.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
 			_offerImage.transform.localPosition = new Vector3(-7f, 1f, 0f);
 		}
@@ -134,7 +134,7 @@ public class InboxMessageItem : PoolableMonoBehaviour
 
 	public override void BeginService()
 	{
-		Utils.SetInputEventsEnables(base.gameObject, true);
+		Utils.SetInputEventsEnables(gameObject, true);
 	}
 
 	public override void EndService()
