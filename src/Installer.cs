@@ -55,13 +55,13 @@ public class Installer
 		}
 		if (tarReader.MoveNext(false))
 		{
-			string text = tarReader.FileInfo.FileName;
+			string entryName = tarReader.FileInfo.FileName;
 			// A leading "./" is stripped so entries resolve under Content/.
-			if (text.StartsWith("./"))
+			if (entryName.StartsWith("./"))
 			{
-				text = text.Substring(2);
+				entryName = entryName.Substring(2);
 			}
-			string path = string.Format("{0}/Content/{1}", Application.persistentDataPath, text);
+			string path = string.Format("{0}/Content/{1}", Application.persistentDataPath, entryName);
 			// Entries that resolve outside Content/ are skipped. Their data must still be read
 			// past so the tar reader stays aligned on the next header.
 			if (!IsInsideContentFolder(path))
@@ -76,7 +76,7 @@ public class Installer
 			{
 				// An empty name after stripping is the root entry itself: it makes no directory,
 				// Content/ is made with the first entry under it.
-				if (!Directory.Exists(path) && text != string.Empty)
+				if (!Directory.Exists(path) && entryName != string.Empty)
 				{
 					Directory.CreateDirectory(path);
 				}

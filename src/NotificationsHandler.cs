@@ -46,9 +46,9 @@ public class NotificationsHandler : MonoBehaviour
         }
     }
 
-    void OnNotificationClicked(string arg1, Dictionary<string, object> arg2)
+    void OnNotificationClicked(string message, Dictionary<string, object> payload)
     {
-        OnNotificationReceived(arg2.ToDictionary(entry => entry.Key, entry => entry.Value as string));
+        OnNotificationReceived(payload.ToDictionary(entry => entry.Key, entry => entry.Value as string));
     }
 
     public static NotificationsHandler Instance
