@@ -175,7 +175,7 @@ public class InboxManager : InitialLoadable
 		// If no summary is given, it falls back to the first 30 characters of the body plus "...".
 		// A 100-char body gives 30 chars + "...", and a 10-char body gives all 10 + "...". A null
 		// body throws here.
-		messageModel.Summary = ((!string.IsNullOrEmpty(summary)) ? summary : (body.Substring(0, Mathf.Min(body.Length, 30)) + "..."));
+		messageModel.Summary = !string.IsNullOrEmpty(summary) ? summary : body.Substring(0, Mathf.Min(body.Length, 30)) + "...";
 		messageModel.MsgType = InboxMessageType.Message;
 		messageModel.Params = paramsString;
 		messageModel.sentDate = DateTime.UtcNow;
@@ -316,7 +316,7 @@ public class InboxManager : InitialLoadable
 			}
 		}
 		MessageToSend messageToSend = new MessageToSend();
-		messageToSend.type = ((!accept) ? MessageToSendType.InviteDecline : MessageToSendType.InviteAccept);
+		messageToSend.type = accept ? MessageToSendType.InviteAccept : MessageToSendType.InviteDecline;
 		messageToSend.playerInbox = recipient.playerInbox;
 		if (ProgressionManager.Instance.IsLoaded)
 		{

@@ -250,7 +250,7 @@ public class OfferCard : OfferDisplay
                 }
                 else
                 {
-                    SoundManager.instance.PlaySound(("Sound/SoundFX/card_swap"));
+                    SoundManager.instance.PlaySound("Sound/SoundFX/card_swap");
                 }
                 break;
         }
